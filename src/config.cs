@@ -2,6 +2,31 @@ using System.Collections.Generic;
 
 namespace OfficeTools
 {
+    public enum ERROR_CODE
+    {
+        SUCCESS = 0,
+        NO_INPUT_FILE,
+        NO_SIGN,
+        CAN_NOT_VERIFY,
+        PARENT_EXIT,
+        CAN_NOT_COVERT_FILE,
+        NOT_SUPPORT_CONVERT,
+        CONVERT_FAIL,
+        SAVE_FAIL,
+        OUTPUT_NOT_SUPPORT,
+        MERGE_FAIL,
+        INVALID_INPUT_PASSWORD
+    }
+
+    public enum MODULE_TYPE
+    {
+        M_NULL,
+        M_WORDS,
+        M_EXCEL,
+        M_PPT,
+        M_PDF
+    }
+
     public class CmdInfo
     {
         public CmdInfo()

@@ -1,0 +1,67 @@
+using System.Diagnostics;
+using System.Security.Cryptography;
+using System.Text;
+using Xunit;
+
+namespace OfficeTools.Tests
+{
+    // J1 and J2: the built program run as a process on signed commands.
+    public class CommandTests
+    {
+        static int Run(string argument)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("dotnet");
+            info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "OfficeTools.dll"));
+            if (argument != null)
+            {
+                info.ArgumentList.Add(argument);
+            }
+            using Process process = Process.Start(info);
+            process.WaitForExit();
+            return process.ExitCode;
+        }
+
+        static string Md5(byte[] data)
+        {
+            return System.Convert.ToHexString(MD5.HashData(data)).ToLower();
+        }
+
+        // A command signed as the README says, unless key or sign is given.
+        static string Command(string inFile, int call = 0, string key = null, string sign = null)
+        {
+            string outFile = inFile + ".out";
+            key ??= Md5(File.ReadAllBytes(inFile));
+            sign ??= Md5(Encoding.UTF8.GetBytes(inFile + outFile + "7" + call + key + "YOUR_SIGN_SALT"));
+            return "{'inFile':'" + inFile + "','outFile':'" + outFile + "','time':7,'call':" + call + ",'key':'" + key + "','sign':'" + sign + "'}";
+        }
+
+        static string Input(string extension)
+        {
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + extension);
+            File.WriteAllText(file, "text");
+            return file;
+        }
+
+        [Fact]
+        public void ChecksTheCommandAndPicksTheTool()
+        {
+            string unknown = Input(".xyz");
+            Assert.Equal((int)ERROR_CODE.NO_INPUT_FILE, Run(null));
+            Assert.Equal((int)ERROR_CODE.NO_SIGN, Run(Command(unknown, sign: "")));
+            Assert.Equal((int)ERROR_CODE.CAN_NOT_VERIFY, Run(Command(unknown, key: "0123")));
+            Assert.Equal((int)ERROR_CODE.CAN_NOT_VERIFY, Run(Command(unknown, sign: "0123")));
+            Assert.Equal((int)ERROR_CODE.NOT_SUPPORT_CONVERT, Run(Command(unknown)));
+            Assert.Equal((int)ERROR_CODE.CAN_NOT_COVERT_FILE, Run(Command(Input(".docx"))));
+        }
+
+        [Fact]
+        public void EndsWhenTheCallerIsGone()
+        {
+            string unknown = Input(".xyz");
+            Assert.Equal((int)ERROR_CODE.NOT_SUPPORT_CONVERT, Run(Command(unknown, Environment.ProcessId)));
+            using Process gone = Process.Start("true");
+            gone.WaitForExit();
+            Assert.Equal((int)ERROR_CODE.PARENT_EXIT, Run(Command(unknown, gone.Id)));
+        }
+    }
+}
