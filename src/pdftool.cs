@@ -367,11 +367,6 @@ namespace OfficeTools
                 }
                 doc.OptimizeResources(oo);
                 doc.Save(info.outFile);
-
-                if (GetFileSize(info.outFile)>0)
-                {
-                    return (int)ERROR_CODE.SUCCESS;
-                }
             }
             catch (Exception ex)
             {
@@ -389,7 +384,7 @@ namespace OfficeTools
             {
                 File.Delete(strTempIn);
             }
-            return (int)ERROR_CODE.SAVE_FAIL;
+            return GetFileSize(info.outFile) > 0 ? (int)ERROR_CODE.SUCCESS : (int)ERROR_CODE.SAVE_FAIL;
         }
     }
 }
