@@ -1,6 +1,5 @@
 // Stand-in for Aspose.Cells: only what ExcelTool calls. NPOI works on the workbook's .xlsx form, LibreOffice
 // converts other formats and makes PDF, DocumentFormat.OpenXml drops the unused named styles from a saved .xlsx.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -11,17 +10,9 @@ using NPOI.XSSF.UserModel;
 
 namespace Aspose.Cells
 {
-    public class License
+    // The licence check: it always refuses.
+    public class License : RefusedLicense
     {
-        public void SetLicense(Stream stream)
-        {
-            throw new InvalidOperationException("No Aspose.Cells licence: the stand-in always refuses.");
-        }
-
-        public void SetLicense(string fileName)
-        {
-            throw new InvalidOperationException("No Aspose.Cells licence: the stand-in always refuses.");
-        }
     }
 
     public enum SaveFormat

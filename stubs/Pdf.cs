@@ -12,17 +12,9 @@ using Newtonsoft.Json.Linq;
 
 namespace Aspose.Pdf
 {
-    public class License
+    // The licence check: it always refuses.
+    public class License : RefusedLicense
     {
-        public void SetLicense(Stream stream)
-        {
-            throw new InvalidOperationException("No Aspose.Pdf licence: the stand-in always refuses.");
-        }
-
-        public void SetLicense(string fileName)
-        {
-            throw new InvalidOperationException("No Aspose.Pdf licence: the stand-in always refuses.");
-        }
     }
 
     public class InvalidPasswordException : Exception

@@ -1,6 +1,5 @@
 // Stand-in for Aspose.Slides: only what PPTTool calls. DocumentFormat.OpenXml works on the presentation's .pptx
 // form, LibreOffice converts other formats and makes PDF.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -12,17 +11,9 @@ using P = DocumentFormat.OpenXml.Presentation;
 
 namespace Aspose.Slides
 {
-    public class License
+    // The licence check: it always refuses.
+    public class License : RefusedLicense
     {
-        public void SetLicense(Stream stream)
-        {
-            throw new InvalidOperationException("No Aspose.Slides licence: the stand-in always refuses.");
-        }
-
-        public void SetLicense(string fileName)
-        {
-            throw new InvalidOperationException("No Aspose.Slides licence: the stand-in always refuses.");
-        }
     }
 
     public enum FillType

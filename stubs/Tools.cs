@@ -1,5 +1,5 @@
-// Helper of the Aspose stand-ins: runs LibreOffice, qpdf, Ghostscript and mutool, and keeps the temporary files,
-// which are removed when the process ends.
+// Helper of the Aspose stand-ins: runs LibreOffice, qpdf, Ghostscript and mutool, keeps the temporary files, which
+// are removed when the process ends, and holds the licence check, which always refuses.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -72,6 +72,20 @@ namespace Aspose
             File.Copy(result, outFile, true);
             Directory.Delete(dir, true);
             Directory.Delete(profile, true);
+        }
+    }
+
+    // The licence check of every Aspose stand-in: it always refuses, whatever it is given.
+    public class RefusedLicense
+    {
+        public void SetLicense(Stream stream)
+        {
+            throw new InvalidOperationException("No Aspose licence: the stand-in always refuses.");
+        }
+
+        public void SetLicense(string fileName)
+        {
+            throw new InvalidOperationException("No Aspose licence: the stand-in always refuses.");
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for Aspose.Words: only what WordsTool calls. LibreOffice converts, DocumentFormat.OpenXml appends.
-using System;
 using System.IO;
 using System.Linq;
 using DocumentFormat.OpenXml.Packaging;
@@ -7,17 +6,9 @@ using DocumentFormat.OpenXml.Wordprocessing;
 
 namespace Aspose.Words
 {
-    public class License
+    // The licence check: it always refuses.
+    public class License : RefusedLicense
     {
-        public void SetLicense(Stream stream)
-        {
-            throw new InvalidOperationException("No Aspose.Words licence: the stand-in always refuses.");
-        }
-
-        public void SetLicense(string fileName)
-        {
-            throw new InvalidOperationException("No Aspose.Words licence: the stand-in always refuses.");
-        }
     }
 
     public enum SaveFormat
