@@ -101,14 +101,13 @@ namespace Aspose.Pdf
         private void Open(string fileName, string password)
         {
             string output;
-            int code = Tools.Run(out output, "qpdf", "--password=" + password, "--show-npages", fileName);
-            if (output.Contains("invalid password"))
+            try
             {
-                throw new InvalidPasswordException(output);
+                output = Tools.Check("qpdf", "--password=" + password, "--show-npages", fileName);
             }
-            if (code != 0 && code != 3)
+            catch (IOException e) when (e.Message.Contains("invalid password"))
             {
-                throw new IOException("qpdf failed: " + output);
+                throw new InvalidPasswordException(e.Message);
             }
             file = fileName;
             this.password = password;
