@@ -8,7 +8,7 @@ namespace OfficeTools.Tests
     // J1 and J2: the built program run as a process on signed commands.
     public class CommandTests
     {
-        static int Run(string argument)
+        static Process Start(string argument)
         {
             ProcessStartInfo info = new ProcessStartInfo("dotnet");
             info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "OfficeTools.dll"));
@@ -16,7 +16,12 @@ namespace OfficeTools.Tests
             {
                 info.ArgumentList.Add(argument);
             }
-            using Process process = Process.Start(info);
+            return Process.Start(info);
+        }
+
+        static int Run(string argument)
+        {
+            using Process process = Start(argument);
             process.WaitForExit();
             return process.ExitCode;
         }
@@ -59,9 +64,23 @@ namespace OfficeTools.Tests
         {
             string unknown = Input(".xyz");
             Assert.Equal((int)ERROR_CODE.NOT_SUPPORT_CONVERT, Run(Command(unknown, Environment.ProcessId)));
+
+            // A merge whose file list is a pipe: it is read once for the key, then the job waits on it for good.
+            string list = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Process.Start("mkfifo", list).WaitForExit();
+            string content = "{'filelist':['a.xyz','b.xyz']}";
             using Process gone = Process.Start("true");
             gone.WaitForExit();
-            Assert.Equal((int)ERROR_CODE.PARENT_EXIT, Run(Command(unknown, gone.Id)));
+            string command = Command(list, gone.Id, Md5(Encoding.UTF8.GetBytes(content))).Replace("}", ",'type':'merge'}");
+            using Process process = Start(command);
+            Task.Run(() => File.WriteAllText(list, content));
+            bool ended = process.WaitForExit(20000);
+            if (!ended)
+            {
+                process.Kill();
+            }
+            Assert.True(ended);
+            Assert.Equal((int)ERROR_CODE.PARENT_EXIT, process.ExitCode);
         }
     }
 }
