@@ -26,7 +26,7 @@ namespace OfficeTools
        public override int Convert(CmdInfo info)
         {
             string strFileExt = Path.GetExtension(info.inFile);
-            strFileExt.ToLower();
+            strFileExt = strFileExt.ToLower();
             Document doc;
             if (strFileExt == ".oxps")
             {

@@ -50,7 +50,8 @@ namespace OfficeTools.Tests
             Assert.Equal((int)ERROR_CODE.SUCCESS, new PDFTool().Convert(info));
             Assert.Equal(2, Text(info.outFile).Split("<FixedPage ").Length - 1);
 
-            info = Command("two.oxps", ".pdf");
+            // An input whose extension is in capitals is read as OXPS too.
+            info = Command("two.OXPS", ".pdf");
             Assert.Equal((int)ERROR_CODE.SUCCESS, new PDFTool().Convert(info));
             Assert.Equal("2", Files.Run("qpdf", "--show-npages", info.outFile).Trim());
 
