@@ -110,6 +110,10 @@ namespace OfficeTools
                 {
                     File.Delete(item);
                 }
+                if (tmpList.Count == 0)
+                {
+                    return (int)ERROR_CODE.CONVERT_FAIL;
+                }
                 ToolBase tool = Factory.GetTool(strOutFileExt);
                 string strSource = tmpList[0];
                 for (int i = 1; i < tmpList.Count; i++)

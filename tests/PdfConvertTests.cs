@@ -55,8 +55,11 @@ namespace OfficeTools.Tests
             Assert.Equal((int)ERROR_CODE.SUCCESS, new PDFTool().Convert(info));
             Assert.Equal("2", Files.Run("qpdf", "--show-npages", info.outFile).Trim());
 
-            info = Command("two.pdf", ".txt");
+            info = Command("two.pdf", ".xyz");
             Assert.Equal((int)ERROR_CODE.OUTPUT_NOT_SUPPORT, new PDFTool().Convert(info));
+            // Split into parts (call 0), none of which converts: a failure, not a crash.
+            info.call = 0;
+            Assert.Equal((int)ERROR_CODE.CONVERT_FAIL, new PDFTool().Convert(info));
         }
 
         [Fact]
