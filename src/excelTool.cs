@@ -105,6 +105,7 @@ namespace OfficeTools
             }
             catch (Exception)
             {
+                return (int)ERROR_CODE.CAN_NOT_COVERT_FILE;
             }
             return (int)ERROR_CODE.SUCCESS;
         }

@@ -34,6 +34,9 @@ namespace OfficeTools.Tests
             XSSFWorkbook book = new XSSFWorkbook(info.outFile);
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, ((XSSFPictureData)book.GetAllPictures()[0]).Data.Take(2));
             Assert.Equal("Apple", book.GetSheetAt(0).GetRow(0).GetCell(0).StringCellValue);
+
+            info.inFile += ".missing";
+            Assert.Equal((int)ERROR_CODE.CAN_NOT_COVERT_FILE, new ExcelTool().Compress(info));
         }
 
         [Fact]
