@@ -50,6 +50,7 @@ namespace OfficeTools
             }
             catch (Exception)
             {
+                File.Delete(strOutFile);
             }
             bool bRet = true;
             if (GetFileSize(strOutFile)==0)

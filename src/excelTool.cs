@@ -62,6 +62,7 @@ namespace OfficeTools
             }
             catch (Exception)
             {
+                File.Delete(strOutFile);
             }
             bool bRet = true;
             if (GetFileSize(strOutFile)==0)

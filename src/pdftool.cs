@@ -242,6 +242,7 @@ namespace OfficeTools
             }
             catch (Exception)
             {
+                File.Delete(strOutFile);
             }
             return GetFileSize(strOutFile) > 0;
         }

@@ -61,6 +61,7 @@ namespace OfficeTools
             }
             catch (Exception)
             {
+                File.Delete(strOutFile);
             }
             bool bRet = true;
             if (GetFileSize(strOutFile) == 0)

@@ -52,6 +52,7 @@ namespace OfficeTools.Tests
             string old = Files.Out(".xls");
             Assert.True(new ExcelTool().Merge(Files.Fixture("book.xlsx"), Files.Fixture("prices.csv"), old));
             Assert.True(Files.StartsWith(old, Files.Ole));
+            Assert.False(new ExcelTool().Merge(Files.Fixture("book.xlsx"), old + ".missing", old));
         }
     }
 }

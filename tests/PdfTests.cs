@@ -23,6 +23,7 @@ namespace OfficeTools.Tests
             List<string> parts = new List<string>();
             new PDFTool().SplitPdf(new Aspose.Pdf.Document(merged), 2, parts);
             Assert.Equal(new[] { "2", "2", "1" }, parts.Select(part => Pages(part)));
+            Assert.False(new PDFTool().Merge(Files.Fixture("three.pdf"), merged + ".missing", merged));
         }
 
         [Fact]

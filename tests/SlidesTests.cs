@@ -60,6 +60,8 @@ namespace OfficeTools.Tests
             string merged = Files.Out(".pptx");
             Assert.True(new PPTTool().Merge(Files.Fixture("deck.pptx"), Files.Fixture("extra.pptx"), merged));
             Assert.Equal(new[] { "Slide one text", "Slide two text", "Slide three text" }, SlideTexts(merged));
+            // A failed merge is no success, though an older output is there.
+            Assert.False(new PPTTool().Merge(Files.Fixture("deck.pptx"), merged + ".missing", merged));
         }
     }
 }

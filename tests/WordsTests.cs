@@ -35,6 +35,7 @@ namespace OfficeTools.Tests
             Assert.Contains("First document", text);
 
             string failed = Files.Out(".docx");
+            File.WriteAllText(failed, "an older output");
             Assert.False(new WordsTool().Merge(Files.Fixture("one.docx"), failed + ".missing", failed));
             Assert.False(File.Exists(failed));
         }
