@@ -88,10 +88,14 @@ namespace OfficeTools
             for (int i = 1; i < fileList.filelist.Count; i++)
             {
                 string strOutFile = fileList.filelist[i] + strExt;
-                tool.Merge(strSource, fileList.filelist[i], strOutFile);
+                bool bMerged = tool.Merge(strSource, fileList.filelist[i], strOutFile);
                 if (strSource !=fileList.filelist[i-1] )
                 {
                     File.Delete(strSource);
+                }
+                if (!bMerged)
+                {
+                    return false;
                 }
                 strSource = strOutFile;
             }
