@@ -28,7 +28,7 @@ namespace OfficeTools
         {
             try
             {
-                Presentation data = new Presentation(info.inFile);
+                using Presentation data = new Presentation(info.inFile);
                 data.Save(info.outFile, SaveFormat.Pdf);
             }
             catch (Exception)
@@ -47,8 +47,8 @@ namespace OfficeTools
         {
             try
             {
-                Presentation desc = new Presentation(strDesc);
-                Presentation source = new Presentation(strSource);
+                using Presentation desc = new Presentation(strDesc);
+                using Presentation source = new Presentation(strSource);
                 int nCount = source.Slides.Count;
 
                 for (int j = 0; j < nCount; j++)
@@ -124,7 +124,7 @@ namespace OfficeTools
         {
             try
             {
-                Presentation pres = new Presentation(info.inFile);
+                using Presentation pres = new Presentation(info.inFile);
                 int cntShape = 0;
                 foreach (var slide in pres.Slides)
                 {

@@ -33,7 +33,7 @@ namespace Aspose.Slides
         PictureFillFormat PictureFormat { get; }
     }
 
-    public class Presentation
+    public class Presentation : System.IDisposable
     {
         private readonly string file;
         private PresentationDocument document;
@@ -95,6 +95,11 @@ namespace Aspose.Slides
             {
                 Tools.Convert(source, format == Export.SaveFormat.Ppsm ? "ppsm:Impress MS PowerPoint 2007 XML AutoPlay" : format.ToString().ToLower(), fileName);
             }
+        }
+
+        public void Dispose()
+        {
+            document?.Dispose();
         }
     }
 
