@@ -56,7 +56,7 @@ namespace OfficeTools
                     Worksheet sh = sheets.Add(name);
                     sh.Copy(sourceSheets[j]);
                 }
-                string strExt = Path.GetExtension(strOutFile);
+                string strExt = Path.GetExtension(strOutFile).ToLower();
                 desc.Save(strOutFile, strExt == ".xlsx" ? SaveFormat.Xlsx:SaveFormat.Excel97To2003);
 
             }

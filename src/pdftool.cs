@@ -114,7 +114,7 @@ namespace OfficeTools
                 {
                     return (int)ERROR_CODE.CONVERT_FAIL;
                 }
-                ToolBase tool = Factory.GetTool(strOutFileExt);
+                ToolBase tool = Factory.GetTool(strOutFileExt.ToLower());
                 string strSource = tmpList[0];
                 for (int i = 1; i < tmpList.Count; i++)
                 {

@@ -55,7 +55,7 @@ namespace OfficeTools
                 {
                     desc.Slides.AddClone(source.Slides[j]);
                 }
-                string strExt = Path.GetExtension(strOutFile);
+                string strExt = Path.GetExtension(strOutFile).ToLower();
                 desc.Save(strOutFile, strExt==".ppt"?SaveFormat.Ppt:SaveFormat.Pptx);
 
             }
