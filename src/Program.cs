@@ -32,7 +32,7 @@ namespace OfficeTools
                 {
                     sb.Append(retVal[i].ToString("x2"));
                 }
-                return sb.ToString(); ;
+                return sb.ToString();
             }
             catch (Exception ex)
             {
@@ -43,7 +43,7 @@ namespace OfficeTools
         [DllImport("user32.dll")]
         public static extern bool IsWindow(IntPtr hWnd);
        
-       static public bool CheckSigin(CmdInfo cmdInfo)
+       static public bool CheckSign(CmdInfo cmdInfo)
         {
             if (cmdInfo.key.Length<=0)
             {
@@ -57,10 +57,8 @@ namespace OfficeTools
             string strOrder = cmdInfo.inFile + cmdInfo.outFile;
             strOrder += cmdInfo.time.ToString();
             strOrder += cmdInfo.call.ToString();
-            strOrder += cmdInfo.key.ToString();
-            String strS = Md5Encrypt(strOrder + "YOUR_SIGN_SALT");
-            String ss = strS.ToLower();
-            if (ss != cmdInfo.sign)
+            strOrder += cmdInfo.key;
+            if (Md5Encrypt(strOrder + "YOUR_SIGN_SALT").ToLower() != cmdInfo.sign)
             {
                 return false;
             }
@@ -72,10 +70,10 @@ namespace OfficeTools
         {
             FileStream fs = new System.IO.FileStream(info.inFile, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.StreamReader rd = new System.IO.StreamReader(fs, System.Text.UTF8Encoding.UTF8);
-            string strReaed = rd.ReadToEnd();
+            string strRead = rd.ReadToEnd();
             fs.Close();
             rd.Close();
-            files fileList = JsonConvert.DeserializeObject<files>(strReaed);
+            files fileList = JsonConvert.DeserializeObject<files>(strRead);
             if (fileList.filelist.Count<=1)
             {
                 return false;
@@ -127,13 +125,13 @@ namespace OfficeTools
                 {
                     return (int)ERROR_CODE.NO_SIGN;
                 }
-                if (!CheckSigin(cmdInfo))
+                if (!CheckSign(cmdInfo))
                 {
                     return (int)ERROR_CODE.CAN_NOT_VERIFY;
                 }
                 if (cmdInfo.call != 0)
                 {
-                    Thread thrMain = new Thread(() => {
+                    Thread thrWatch = new Thread(() => {
                         while (IsWindow((System.IntPtr)cmdInfo.call))
                         {
                             Thread.Sleep(1000);
@@ -144,7 +142,7 @@ namespace OfficeTools
                         }
                         Environment.Exit((int)ERROR_CODE.PARENT_EXIT);
                     });
-                    thrMain.Start();
+                    thrWatch.Start();
                 }
        
                 if (cmdInfo.type=="merge")
