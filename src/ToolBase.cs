@@ -33,7 +33,7 @@ namespace OfficeTools
             return (int)ERROR_CODE.NOT_SUPPORT_CONVERT;
         }
 
-        public virtual bool Merge(string strDesc, string strSource, string strOutFile)
+        public virtual bool Merge(string strDest, string strSource, string strOutFile)
         {
             return false;
         }

@@ -40,11 +40,11 @@ namespace OfficeTools
             return (int)ERROR_CODE.SUCCESS;
         }
 
-        public override bool Merge(string strDesc, string strSource, string strOutFile)
+        public override bool Merge(string strDest, string strSource, string strOutFile)
         {
             try
             {
-                Document doc = new Document(strDesc);
+                Document doc = new Document(strDest);
                 doc.AppendDocument(new Document(strSource), ImportFormatMode.KeepSourceFormatting);
                 doc.Save(strOutFile);
             }

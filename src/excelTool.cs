@@ -41,14 +41,14 @@ namespace OfficeTools
         }
 
 
-        public override bool Merge(string strDesc, string strSource, string strOutFile)
+        public override bool Merge(string strDest, string strSource, string strOutFile)
         {
             try
             {
-                Workbook desc = new Workbook(strDesc);
+                Workbook dest = new Workbook(strDest);
                 WorksheetCollection sourceSheets = new Workbook(strSource).Worksheets;
-                WorksheetCollection sheets = desc.Worksheets;
-                int iOriginalCount = desc.Worksheets.Count;
+                WorksheetCollection sheets = dest.Worksheets;
+                int iOriginalCount = dest.Worksheets.Count;
                 int nCount = sourceSheets.Count;
                 for (int j = 0; j < nCount; j++)
                 {
@@ -57,7 +57,7 @@ namespace OfficeTools
                     sh.Copy(sourceSheets[j]);
                 }
                 string strExt = Path.GetExtension(strOutFile).ToLower();
-                desc.Save(strOutFile, strExt == ".xlsx" ? SaveFormat.Xlsx:SaveFormat.Excel97To2003);
+                dest.Save(strOutFile, strExt == ".xlsx" ? SaveFormat.Xlsx:SaveFormat.Excel97To2003);
 
             }
             catch (Exception)

@@ -118,9 +118,8 @@ namespace OfficeTools
                 string strSource = tmpList[0];
                 for (int i = 1; i < tmpList.Count; i++)
                 {
-                    string strDesc = tmpList[i];
                     string strOut = Path.GetTempPath() + Path.GetRandomFileName() + strOutFileExt;
-                    if (tool.Merge(strSource, strDesc, strOut))
+                    if (tool.Merge(strSource, tmpList[i], strOut))
                     {
                         strSource = strOut;
                     }
@@ -227,11 +226,11 @@ namespace OfficeTools
             return (int)ERROR_CODE.SUCCESS;
         }
 
-        public override bool Merge(string strDesc, string strSource, string strOutFile)
+        public override bool Merge(string strDest, string strSource, string strOutFile)
         {
             try
             {
-                Document pdfDocument1 = new Document(strDesc);
+                Document pdfDocument1 = new Document(strDest);
                 Document pdfDocument2 = new Document(strSource);
                 int nCount = pdfDocument2.Pages.Count;
                 for (int i = 1; i <= nCount; i++)

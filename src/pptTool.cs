@@ -43,20 +43,20 @@ namespace OfficeTools
         }
 
 
-        public override bool Merge(string strDesc, string strSource, string strOutFile)
+        public override bool Merge(string strDest, string strSource, string strOutFile)
         {
             try
             {
-                using Presentation desc = new Presentation(strDesc);
+                using Presentation dest = new Presentation(strDest);
                 using Presentation source = new Presentation(strSource);
                 int nCount = source.Slides.Count;
 
                 for (int j = 0; j < nCount; j++)
                 {
-                    desc.Slides.AddClone(source.Slides[j]);
+                    dest.Slides.AddClone(source.Slides[j]);
                 }
                 string strExt = Path.GetExtension(strOutFile).ToLower();
-                desc.Save(strOutFile, strExt==".ppt"?SaveFormat.Ppt:SaveFormat.Pptx);
+                dest.Save(strOutFile, strExt==".ppt"?SaveFormat.Ppt:SaveFormat.Pptx);
 
             }
             catch (Exception)
