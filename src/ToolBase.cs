@@ -40,7 +40,7 @@ namespace OfficeTools
 
         public virtual int CheckPwd(string strFile,string strPwd)
         {
-            return 0;
+            return (int)ERROR_CODE.SUCCESS;
         }
 
         public System.Drawing.Imaging.ImageCodecInfo GetEncoderInfo(String mimeType)

@@ -100,7 +100,7 @@ namespace OfficeTools
                 {
                     Document document = new Document(item);
                     string outFile = Path.GetTempPath() + Path.GetRandomFileName() + strOutFileExt;
-                    if (ConvertEx(document, outFile) == 0)
+                    if (ConvertEx(document, outFile) == (int)ERROR_CODE.SUCCESS)
                     {
                         tmpList.Add(outFile);
                     }
@@ -171,7 +171,6 @@ namespace OfficeTools
                         DocSaveOptions opt = new DocSaveOptions();
                         opt.Format = strOutExt == ".docx" ? DocSaveOptions.DocFormat.DocX : DocSaveOptions.DocFormat.Doc;
                         opt.Mode = DocSaveOptions.RecognitionMode.Textbox;
-                        bool vbrecognize = opt.RecognizeBullets;
                         doc.Save(strOutFile, opt);
                     }
                     catch (Exception)
@@ -263,9 +262,9 @@ namespace OfficeTools
         }
 
 
-        public void SplitPdf(Document doc, int nSubCount,List<string> listFils)
+        public void SplitPdf(Document doc, int nSubCount,List<string> listFiles)
         {
-            int nCurrtentPage = 1;
+            int nCurrentPage = 1;
             int nPageCount = doc.Pages.Count;
             Document subDoc = new Document();
             for (int i = 1; i <= nPageCount; i++)
@@ -273,20 +272,20 @@ namespace OfficeTools
                 try
                 {
                     subDoc.Pages.Add(doc.Pages[i]);
-                    if (nCurrtentPage++ == nSubCount || i == nPageCount)
+                    if (nCurrentPage++ == nSubCount || i == nPageCount)
                     {
                         // save the temp pdf file.
                         String targetFileName = System.IO.Path.GetTempFileName();
                         subDoc.Save(targetFileName);
-                        listFils.Add(targetFileName);
+                        listFiles.Add(targetFileName);
                         subDoc.Pages.Delete();
-                        nCurrtentPage = 1;
+                        nCurrentPage = 1;
                     }
                 }
                 catch (Exception)
                 {
                     subDoc.Pages.Delete();
-                    nCurrtentPage = 1;
+                    nCurrentPage = 1;
                 }        
             }
         }

@@ -65,7 +65,6 @@ namespace Aspose.Pdf
 
         public DocFormat Format { get; set; }
         public RecognitionMode Mode { get; set; }
-        public bool RecognizeBullets { get; set; }
     }
 
     // A document is its own file (none for a new one) and the pages it holds, each a page of an opened document.
