@@ -90,12 +90,12 @@ namespace OfficeTools
                             {
                                 throw new Exception("JPEG codec not found");
                             }
-                            System.Drawing.Imaging.EncoderParameters evenParam = new System.Drawing.Imaging.EncoderParameters(1);
-                            evenParam.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)info.cpQuality);
+                            System.Drawing.Imaging.EncoderParameters encoderParams = new System.Drawing.Imaging.EncoderParameters(1);
+                            encoderParams.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, info.cpQuality);
 
                             using (System.Drawing.Image imgs = Image.FromStream(new MemoryStream(pic.Data)))
                             {                                  
-                                imgs.Save(msPicture, jpgEncoder,evenParam);
+                                imgs.Save(msPicture, jpgEncoder,encoderParams);
                             }
                             pic.Data = msPicture.ToArray();
                         }                      

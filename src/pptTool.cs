@@ -28,8 +28,8 @@ namespace OfficeTools
         {
             try
             {
-                using Presentation data = new Presentation(info.inFile);
-                data.Save(info.outFile, SaveFormat.Pdf);
+                using Presentation pres = new Presentation(info.inFile);
+                pres.Save(info.outFile, SaveFormat.Pdf);
             }
             catch (Exception)
             {
@@ -82,14 +82,14 @@ namespace OfficeTools
                 {
                     throw new Exception("JPEG codec not found");
                 }
-                System.Drawing.Imaging.EncoderParameters evenParam = new System.Drawing.Imaging.EncoderParameters(1);
-                evenParam.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)compressionLevel);
+                System.Drawing.Imaging.EncoderParameters encoderParams = new System.Drawing.Imaging.EncoderParameters(1);
+                encoderParams.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, compressionLevel);
                
                 using (System.Drawing.Bitmap tempBitmap = new System.Drawing.Bitmap(ms))
                 {
                     using (MemoryStream tempStream = new MemoryStream())
                     {
-                        tempBitmap.Save(tempStream, jpgEncoder, evenParam);
+                        tempBitmap.Save(tempStream, jpgEncoder, encoderParams);
                         pictureFrame.PictureFormat.Picture.Image.ReplaceImage(tempStream.ToArray());
                     }
                 }
@@ -104,15 +104,15 @@ namespace OfficeTools
             {
                 throw new Exception("JPEG codec not found");
             }
-            System.Drawing.Imaging.EncoderParameters evenParam = new System.Drawing.Imaging.EncoderParameters(1);
-            evenParam.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, compressionLevel);
+            System.Drawing.Imaging.EncoderParameters encoderParams = new System.Drawing.Imaging.EncoderParameters(1);
+            encoderParams.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, compressionLevel);
             using (MemoryStream ms = new MemoryStream(image.BinaryData))
             {
                 using (System.Drawing.Bitmap tempBitmap = new System.Drawing.Bitmap(ms))
                 {
                     using ( MemoryStream tempStream = new MemoryStream())
                     {
-                        tempBitmap.Save(tempStream, jpgEncoder, evenParam);
+                        tempBitmap.Save(tempStream, jpgEncoder, encoderParams);
                         return presentation.Images.AddImage(tempStream.ToArray()); 
                     }
 
@@ -125,10 +125,8 @@ namespace OfficeTools
             try
             {
                 using Presentation pres = new Presentation(info.inFile);
-                int cntShape = 0;
                 foreach (var slide in pres.Slides)
                 {
-                    cntShape += slide.Shapes.Count;
                     foreach (var shape in slide.Shapes)
                     {
                         if (shape is Aspose.Slides.PictureFrame)
