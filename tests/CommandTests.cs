@@ -5,7 +5,7 @@ using Xunit;
 
 namespace OfficeTools.Tests
 {
-    // J1 and J2: the built program run as a process on signed commands.
+    // The built program run as a process on signed commands, and the watch on the caller's window.
     public class CommandTests
     {
         static Process Start(string argument)

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace OfficeTools.Tests
 {
-    // J4, J10 and J12 for spreadsheets, behind the licence.
+    // Spreadsheets to PDF, compressed and merged, behind the licence.
     public class ExcelTests
     {
         static int NamedStyles(string xlsx)

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace OfficeTools.Tests
 {
-    // J6 to J9: PDF and OXPS to other formats, PDF/A both ways, compression, behind the licence (call set: no split).
+    // PDF and OXPS to other formats, PDF/A both ways, compression, behind the licence (call set: no split).
     public class PdfConvertTests
     {
         static CmdInfo Command(string input, string output, string type = null)

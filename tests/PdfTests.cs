@@ -2,7 +2,7 @@ using Xunit;
 
 namespace OfficeTools.Tests
 {
-    // J12 and J13 for PDF, the split and the opening with a password, behind the licence.
+    // PDF merge, the split and the opening with a password, behind the licence.
     public class PdfTests
     {
         static string Pages(string pdf, string password = "")

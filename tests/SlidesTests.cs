@@ -4,7 +4,7 @@ using Xunit;
 
 namespace OfficeTools.Tests
 {
-    // J5, J11 and J12 for presentations, behind the licence.
+    // Presentations to PDF, compressed and merged, behind the licence.
     public class SlidesTests
     {
         static List<string> SlideTexts(string pptx)

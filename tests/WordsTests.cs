@@ -2,7 +2,7 @@ using Xunit;
 
 namespace OfficeTools.Tests
 {
-    // J3 and J12 for Word, behind the licence.
+    // Word documents to .doc and merged, behind the licence.
     public class WordsTests
     {
         [Theory]
