@@ -11,7 +11,7 @@ namespace OfficeTools
 {
     static class Program
     {
-        static public string Md5Encrypt(string strSource)
+        static public string GetMD5Hash(string strSource)
         {
             byte[] SourceByte = Encoding.UTF8.GetBytes(strSource);
             MD5 md5 = new MD5CryptoServiceProvider();
@@ -58,7 +58,7 @@ namespace OfficeTools
             strOrder += cmdInfo.time.ToString();
             strOrder += cmdInfo.call.ToString();
             strOrder += cmdInfo.key;
-            if (Md5Encrypt(strOrder + "YOUR_SIGN_SALT").ToLower() != cmdInfo.sign)
+            if (GetMD5Hash(strOrder + "YOUR_SIGN_SALT").ToLower() != cmdInfo.sign)
             {
                 return false;
             }
