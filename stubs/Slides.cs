@@ -227,7 +227,7 @@ namespace Aspose.Slides
             Part = part;
         }
 
-        // The shape tree's shapes: p:pic is a PictureFrame, p:sp an AutoShape.
+        // The shape tree's pictures (p:pic, a PictureFrame) and shapes (p:sp, an AutoShape), the ones that Compress reads.
         public List<Shape> Shapes
         {
             get
@@ -242,10 +242,6 @@ namespace Aspose.Slides
                     else if (element is P.Shape)
                     {
                         shapes.Add(new AutoShape(Part, element));
-                    }
-                    else if (element is P.GroupShape || element is P.GraphicFrame || element is P.ConnectionShape)
-                    {
-                        shapes.Add(new Shape(Part, element));
                     }
                 }
                 return shapes;
